@@ -171,13 +171,13 @@ public class Cmd
             int pos = 0;
             for (; pos < dirs.Length; pos++)
             {
-                index = dirs[pos].LastIndexOf("\\");
+                index = dirs[pos].LastIndexOf(Path.DirectorySeparatorChar);
                 string name = dirs[pos].Substring(index+1);
                 retValue[pos] = name+" <dir";
             }
             for (int i = 0; i < files.Length; i++)
             {
-                index = files[i].LastIndexOf("\\");
+                index = files[i].LastIndexOf(Path.DirectorySeparatorChar);
                 FileInfo fi = new FileInfo(files[i]);
                 // A file that vanishes between listing and this check is skipped, which leaves its
                 // slot in the array null.
@@ -309,10 +309,10 @@ public class Cmd
     public bool fileCopy(string s1, string s2)
     {
         // Ensures a trailing separator so the file name can be appended directly to the directory.
-        if (!s2.EndsWith("\\")) s2 = s2 + "\\";
+        if (!s2.EndsWith(Path.DirectorySeparatorChar.ToString())) s2 = s2 + Path.DirectorySeparatorChar;
         if (!copyCheck(s1, s2)) return false;
         string fname = null;
-        if (s1.IndexOf("\\") != -1) {
+        if (s1.IndexOf(Path.DirectorySeparatorChar) != -1) {
             fname = Path.GetFileName(s1);
         } else
             fname = s1;
@@ -353,11 +353,11 @@ public class Cmd
     //
     public bool wildCopy(string s1, string s2)
     {
-        if (!s2.EndsWith("\\")) s2 = s2 + "\\";
+        if (!s2.EndsWith(Path.DirectorySeparatorChar.ToString())) s2 = s2 + Path.DirectorySeparatorChar;
         string dir = null;
         string pattern = null;
         bool dirSwitch = false;
-        if (s1.IndexOf("\\") != -1) dirSwitch = true;
+        if (s1.IndexOf(Path.DirectorySeparatorChar) != -1) dirSwitch = true;
         if (dirSwitch) {
             dir = Path.GetDirectoryName(s1);
             pattern = Path.GetFileName(s1);
@@ -444,7 +444,7 @@ public class Cmd
         string dir = null;
         string pattern = null;
         bool dirSwitch = false;
-        if (s1.IndexOf("\\") != -1) dirSwitch = true;
+        if (s1.IndexOf(Path.DirectorySeparatorChar) != -1) dirSwitch = true;
         if (dirSwitch) {
             dir = Path.GetDirectoryName(s1);
             pattern = Path.GetFileName(s1);

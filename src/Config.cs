@@ -37,7 +37,7 @@ class Config {
 		String strs = Environment.GetEnvironmentVariable("PATH");
 		// This replaces the 30-slot array with one entry per PATH segment; an empty segment
 		// becomes a bare backslash.
-		envPath = strs.Split(';');
+		envPath = strs.Split(Path.PathSeparator);
 		// Each entry is given a trailing backslash so exeCheck can append a file name directly.
 		for( int i=0; i<envPath.Length; i++ ) {
 			String str = null;

@@ -443,13 +443,14 @@ dirパスを入替える
                 s = s.Trim();
 
                 // w1 holds the raw words, split on single spaces. f1 is the rest of the line
-                // rebuilt with a trailing space. For "cp a b", f0 is "cp", w1 is {"cp","a","b"}
-                // and f1 is "a b ". Two spaces in a row give an empty word and change w1.Length,
+                // rebuilt and trimmed. For "cp a b", f0 is "cp", w1 is {"cp","a","b"}
+                // and f1 is "a b". Two spaces in a row give an empty word and change w1.Length,
                 // so the argument-count checks below depend on single spacing.
                 if(s.IndexOf(' ') != -1) {
                         w1 = s.Split( new char[]{' '}  );
                         f0 = w1[0] ;
                         for ( i=1; i< w1.Length; i++ ) f1 = f1 + w1[i] + " ";
+                        f1 = f1.Trim();
                 }else {
                         f0 = s;
                         f1 = null;
@@ -494,8 +495,8 @@ dirパスを入替える
                                 }
                         //チェンジディレクトリ
                 }else if ( f0.Equals("cd") ) {
-                                // f1 ends with a space, as built above. The listing is refreshed
-                                // only in filer-link mode, but the prompt is spoken on every path.
+                                // The listing is refreshed only in filer-link mode, but the prompt
+                                // is spoken on every path.
                                 if( Directory.Exists( f1)  ) {
                                         dirBack = "*.*";
                                         Directory.SetCurrentDirectory( f1 );
@@ -581,7 +582,7 @@ dirパスを入替える
                                         openTb2( cmd.sortView(  w1[1] ) );
                                 }
                         //ドライブ又はディレクトリの存在をチエンジ
-                }else if ( s.Length > 1 && s[1] == ':') {
+                }else if ( Path.IsPathRooted( s ) ) {
                                 if ( Directory.Exists( s ) ) {
                                         Directory.SetCurrentDirectory( s );
                                         dirBack = "*.*";
@@ -688,12 +689,11 @@ dirパスを入替える
                         //　改行で選択行の実行または表示
                         case Keys.Enter:
                                         fname = getFname();
-                                    // A selected folder is entered. Names with ':' as their second
-                                    // character, such as the ones from the drive listing, are used
-                                    // as they are; any other name is joined to the current
-                                    // directory.
+                                    // A selected folder is entered. Rooted names, such as the ones
+                                    // from the drive listing, are used as they are; any other name
+                                    // is joined to the current directory.
                                     if ( Directory.Exists ( fname) ) {
-                                        if (fname.Length > 1 && fname[1] == ':') fdir = fname;
+                                        if (Path.IsPathRooted(fname)) fdir = fname;
                                         else fdir = Directory.GetCurrentDirectory() + @"\" + fname;
                                         Directory.SetCurrentDirectory( fdir );
                                         voice.call( (Directory.GetCurrentDirectory()) , false);
@@ -849,9 +849,7 @@ dirパスを入替える
                                                 fname = getFname();
                                                 if ( File.Exists ( fname ) ) {
                                                         voice.call ( "エディター", true);
-                                                        // The editor is given the raw list item. This can
-                                                        // differ from fname, which is cut at the '<' marker.
-                                                        proc.openExec( Config.editor, (String)lb1.SelectedItem );
+                                                        proc.openExec( Config.editor, fname );
 
                                                 }
                                         }
@@ -878,13 +876,13 @@ dirパスを入替える
                 }
                 /// <summary>
                 /// List entries may carry a suffix starting with '&lt;', and only the part before
-                /// it is the file name. The ToLower result is discarded, so the original case is
+                /// it, trimmed, is the file name. The ToLower result is discarded, so the original case is
                 /// returned. A null selection throws here.
                 /// </summary>
                 private string getFname () {
                 string fName = (String)lb1.SelectedItem;
                         if( fName.IndexOf ( '<' ) != -1 ) {
-                                string foo = fName.Substring( 0, fName.IndexOf ( '<' ) );
+                                string foo = fName.Substring( 0, fName.IndexOf ( '<' ) ).Trim();
                                 fName = foo;
                         }
                        fName.ToLower();
