@@ -559,7 +559,7 @@ public class Cmd
             foreach (string l in sl)
                 swStream.WriteLine(l);
             fst.Close(); srStream.Close();
-            fst2.Close(); swStream.Close();
+            swStream.Close(); fst2.Close();
         } catch (Exception e) {
             // Errors are only written to the console; completion is still announced and true is
             // returned.
