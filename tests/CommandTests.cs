@@ -7,8 +7,6 @@ using Xunit;
 // Job 4: the commands of cmdCheck, and job 5: DOS-prompt mode.
 public class CommandTests : FormTest
 {
-    string[] Listed { get { return Filer.Items.Cast<string>().ToArray(); } }
-
     [Fact]
     public void LsFiltersAndDirGivesSizes()
     {
@@ -49,7 +47,7 @@ public class CommandTests : FormTest
     [Fact]
     public void MdMakesFolder()
     {
-        var f = Form;
+        Start();
         Run("md new");
         Assert.True(Directory.Exists(Path.Combine(dir, "new")));
         Assert.Contains("フォルダ名を指定してください", Spoken(() => Run("md")));
@@ -159,7 +157,7 @@ public class CommandTests : FormTest
     public void DbFindsLinesStartingWithKeyAndDbsLinesHoldingIt()
     {
         File.WriteAllText(Path.Combine(dir, "database.txt"), "apple red\r\nbanana yellow\r\n赤い apple\r\n", Encoding.GetEncoding(932));
-        var f = Form;
+        Start();
         ReadShippedIni();
         Run("db apple");
         Assert.Equal("apple red\r\n", Pager.Text);
@@ -200,7 +198,7 @@ public class CommandTests : FormTest
     [Fact]
     public void PasswordRefusesWrongCodes()
     {
-        var f = Form;
+        Start();
         Assert.Contains("comados0000パスワードが違います", Spoken(() => Run("password comados0000")));
         Assert.Contains("comados1パスワードが違います", Spoken(() => Run("password comados1")));
         Assert.Contains("abcdefgh1030パスワードが違います", Spoken(() => Run("password abcdefgh1030")));
@@ -211,7 +209,7 @@ public class CommandTests : FormTest
     [Fact]
     public void EdRunsEditorFoundOnPath()
     {
-        var f = Form;
+        Start();
         Assert.Contains("エディター", Spoken(() => Run("ed notes.txt")));
         Assert.True(Exists("notes.txt"));
         Config.editor = "noeditor.exe";
@@ -221,7 +219,7 @@ public class CommandTests : FormTest
     [Fact]
     public void MkRunsMakefileLine()
     {
-        var f = Form;
+        Start();
         Run("mk");
         Assert.Equal("makefile.txtが見つかりません", Pager.Text);
         Write("a.txt", "made");
@@ -261,7 +259,7 @@ public class CommandTests : FormTest
     {
         Write("index.htm", "");
         Write("box.eml", "");
-        var f = Form;
+        Start();
         ReadShippedIni();
         Assert.Contains("ユーザーコマンド", Spoken(() => Run("hp")));
         Assert.Equal(new[] { "index.htm" }, Listed);
@@ -278,7 +276,7 @@ public class CommandTests : FormTest
         foreach (string p in new[] { "hello.exe", "tools/far.exe" })
             System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dir, p)).WaitForExit();
         Write("comados.ini", "set_drivePath=" + tools);
-        var f = Form;
+        Start();
         ReadIni(dir + "/");
         Run("hello you");
         Assert.Equal("hello you\n", Pager.Text);
@@ -291,7 +289,7 @@ public class CommandTests : FormTest
     public void DosPromptModeRunsShellAndRefusesSomeLines()
     {
         Write("a.txt", "");
-        var f = Form;
+        Start();
         Key("tb1", Keys.Insert);
         Line.Text = "echo hi";
         Answer(DialogResult.OK);

@@ -11,7 +11,7 @@ public class StartAndLineTests : FormTest
     {
         Write("a.txt", "x");
         Folder("sub");
-        var f = Form;
+        Start();
         Assert.Equal(dir, Cwd);
         Assert.Equal(new[] { "sub<dir", "a.txt" }, Filer.Items.Cast<string>());
         Assert.False((bool)Field("userLevel"));
@@ -22,7 +22,7 @@ public class StartAndLineTests : FormTest
     public void StartFallsBackToProgramFolderWhenLastFolderIsGone()
     {
         reg.setValue("lastPath", Path.Combine(dir, "gone"));
-        var f = Form;
+        Start();
         Assert.Equal(Path.GetFullPath(Application.StartupPath), Path.GetFullPath(Cwd));
     }
 
@@ -58,7 +58,7 @@ public class StartAndLineTests : FormTest
     [Fact]
     public void EnterOnEmptyLineOrPasswordGivesNoReminder()
     {
-        var f = Form;
+        Start();
         Answer(DialogResult.OK);
         Assert.Contains(dir + ">", Spoken(() => Key("tb1", Keys.Enter)));
         Line.Text = "password comados0000";
@@ -89,7 +89,7 @@ public class StartAndLineTests : FormTest
     {
         string a = Folder("a"), b = Folder("b");
         Write("comados.ini", "set_drivePath=" + a + "\r\nset_drivePath=" + b + "\\\r\n");
-        var f = Form;
+        Start();
         ReadIni(dir + "/");
         Key("tb1", Keys.Control | Keys.Down);
         Assert.Equal(b + "\\", Line.Text);
@@ -108,7 +108,7 @@ public class StartAndLineTests : FormTest
     [Fact]
     public void InsertTogglesDosPromptMode()
     {
-        var f = Form;
+        Start();
         Assert.Contains("dosプロンプトモード", Spoken(() => Key("tb1", Keys.Insert)));
         Assert.False((bool)Field("cmdSwitch"));
         Assert.Contains("Comadosモード", Spoken(() => Key("tb1", Keys.Insert)));

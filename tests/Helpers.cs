@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -51,11 +52,14 @@ public class FormTest : IDisposable
         }
     }
 
+    protected void Start() { GC.KeepAlive(Form); }
+
     protected object Field(string name)
     {
         return typeof(Comados.Comados).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(Form);
     }
     protected ListBox Filer { get { return (ListBox)Field("lb1"); } }
+    protected string[] Listed { get { return Filer.Items.Cast<string>().ToArray(); } }
     protected ListBox Tree { get { return (ListBox)Field("lb2"); } }
     protected TextBox Line { get { return (TextBox)Field("tb1"); } }
     protected TextBox Pager { get { return (TextBox)Field("tb2"); } }

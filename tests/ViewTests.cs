@@ -7,8 +7,6 @@ using Xunit;
 // Jobs 6-9: the filer's, the tree's and the pager's keys, and the input dialog.
 public class ViewTests : FormTest
 {
-    string[] Listed { get { return Filer.Items.Cast<string>().ToArray(); } }
-
     // Answers the input dialog as a user would: types the text and presses Enter.
     void Type(string text)
     {
@@ -41,7 +39,7 @@ public class ViewTests : FormTest
     {
         foreach (string name in new[] { "l.lzh", "z.zip", "c.cab" })
             File.Copy(Path.Combine(programDir, "data", name), Path.Combine(dir, name));
-        var f = Form;
+        Start();
         string[] lists = { "l1.txt 6\r\n", "z1.txt 7\r\n", "c1.txt 7\r\n" };
         string[] names = { "l.lzh", "z.zip", "c.cab" };
         for (int i = 0; i < 3; i++) {
@@ -86,6 +84,8 @@ public class ViewTests : FormTest
         Key("lb1", Keys.Shift | Keys.W);
         Assert.Equal("text of a", Read("c.txt"));
         Assert.Equal("c.txt", Listed.Last());
+        Key("lb1", Keys.Escape);
+        Assert.True(Line.Focused);
     }
 
     [Fact]
@@ -113,7 +113,7 @@ public class ViewTests : FormTest
     {
         Folder("a/deep");
         Folder("b");
-        var f = Form;
+        Start();
         Answer(DialogResult.OK);
         Key("tb1", Keys.Shift | Keys.Down);
         Assert.True((bool)Field("lb2_in"));
@@ -166,6 +166,8 @@ public class ViewTests : FormTest
             Key("tb2", Keys.Right);
         });
         Assert.Equal("reader say: 空行\nreader say: three\nreader say: three\nreader say: 空行\nreader char: o\nreader char: e\n", said);
+        Key("tb2", Keys.Escape);
+        Assert.True(Filer.Focused);
     }
 
     [Fact]
