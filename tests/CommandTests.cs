@@ -105,6 +105,9 @@ public class CommandTests : FormTest
         Assert.Equal("old", Read("sub/a.txt"));
         Assert.Equal("B", Read("sub/b.txt"));
         Assert.False(Exists("sub/c.log"));
+        Folder("other");
+        Run("cp sub/*.txt other");
+        Assert.Equal(new[] { "a.txt", "b.txt" }, Directory.GetFiles(Path.Combine(dir, "other")).Select(Path.GetFileName).OrderBy(n => n));
     }
 
     [Fact]
