@@ -234,8 +234,7 @@ public class CommandTests : FormTest
     [Fact]
     public void ArchiveCommandsListAndExtract()
     {
-        foreach (string name in new[] { "l.lzh", "z.zip", "c.cab" })
-            File.Copy(Path.Combine(programDir, "data", name), Path.Combine(dir, name));
+        CopyArchives();
         Run("lha l l.lzh");
         Assert.Equal("l1.txt 6\r\n", Pager.Text);
         Assert.Contains("書庫の操作に失敗しました", Spoken(() => Run("lha l missing.lzh")));

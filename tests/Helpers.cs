@@ -99,6 +99,13 @@ public class FormTest : IDisposable
     }
     // The program's folder holds comados.ini, as the build puts it beside comados.exe.
     protected static readonly string programDir = Path.GetDirectoryName(new Uri(typeof(Cmd).Assembly.CodeBase).LocalPath) + "/";
+    // The small archives shipped in tests/data, copied into the test's folder.
+    protected static readonly string[] archives = { "l.lzh", "z.zip", "c.cab" };
+    protected void CopyArchives()
+    {
+        foreach (string name in archives)
+            File.Copy(Path.Combine(programDir, "data", name), Path.Combine(dir, name));
+    }
     protected static void ReadShippedIni() { Assert.True(ReadIni(programDir)); }
 
     [DllImport("libc")] static extern int dup(int fd);

@@ -37,13 +37,11 @@ public class ViewTests : FormTest
     [Fact]
     public void FilerEnterListsArchivesAndShiftEnterExtracts()
     {
-        foreach (string name in new[] { "l.lzh", "z.zip", "c.cab" })
-            File.Copy(Path.Combine(programDir, "data", name), Path.Combine(dir, name));
+        CopyArchives();
         Start();
         string[] lists = { "l1.txt 6\r\n", "z1.txt 7\r\n", "c1.txt 7\r\n" };
-        string[] names = { "l.lzh", "z.zip", "c.cab" };
         for (int i = 0; i < 3; i++) {
-            Select(names[i]);
+            Select(archives[i]);
             Key("lb1", Keys.Enter);
             Assert.Equal(lists[i], Pager.Text);
             Key("lb1", Keys.Shift | Keys.Enter);
