@@ -151,6 +151,9 @@ public class CommandTests : FormTest
         Write("empty.txt", "");
         Run("type a.txt");
         Assert.Equal("日本語\r\n", Pager.Text);
+        Pager.Text = "";
+        Run("tp a.txt");
+        Assert.Equal("日本語\r\n", Pager.Text);
         Assert.Contains("からっぽのファイルです", Spoken(() => Run("type empty.txt")));
         Assert.Contains("b.txtファイルが見つかりません", Spoken(() => Run("type b.txt")));
         Assert.Equal("日本語\r\n", Pager.Text);

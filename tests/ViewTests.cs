@@ -104,6 +104,12 @@ public class ViewTests : FormTest
         Key("lb1", Keys.Delete);
         Assert.False(Exists("z.txt"));
         Assert.Equal(new[] { "b.txt" }, Listed);
+        Select("b.txt");
+        Answer(DialogResult.Yes);
+        Key("lb1", Keys.Delete);
+        Assert.Empty(Listed);
+        Assert.Equal(-1, Filer.SelectedIndex);
+        Assert.False(Form.IsDisposed);
     }
 
     [Fact]

@@ -519,7 +519,7 @@ dirパスを入替える
                                         voice.call("フォルダ名を指定してください", true);
                                 }
                        //テキストファイル
-                }else if ( f0.Equals("type") ) {
+                }else if ( f0.Equals("tp") || f0.Equals("type") ) {
                                 if ( w1.Length == 2 ) openTb2 ( cmd.openText ( f1 ));
                                 else voice.call("ファイル名を指定してください" , false);
                        //エディター
@@ -747,13 +747,13 @@ dirパスを入替える
                                 case Keys.Delete:
                                         // After a successful delete the list is rebuilt and the
                                         // selection moves to the entry above. For the first row it
-                                        // stays at 0. If that index is past the end of the rebuilt
-                                        // list, setting it throws.
+                                        // stays at 0; it never points past the end of the rebuilt
+                                        // list, so an empty list is left with no selection.
                                         i = lb1.SelectedIndex;
                                         if( cmd.fileDelete ( getFname() ) ) {
                                                 lb1Remake();
                                                 if( i > 0 ) i--;
-                                                lb1.SelectedIndex = i;
+                                                lb1.SelectedIndex = Math.Min( i, lb1.Items.Count - 1 );
                                         }
                                         break;
                                         //ｃｏｐｙｒener とコピー
