@@ -104,9 +104,10 @@ public class Cmd
         StreamReader srStream = new StreamReader(fst);
         string list = srStream.ReadToEnd();
         fst.Close(); srStream.Close();
-        // makefile.txt holds one line: the command, a single space, then its arguments. With no
-        // space the index is -1 and Substring throws.
+        // makefile.txt holds one line: the command, a single space, then its arguments. A line
+        // with no space is the command alone, run without arguments.
         int index = list.IndexOf(' ');
+        if (index == -1) return proc.openExec(list.Trim(), "");
         string shellCommand = list.Substring(0, index);
         // Everything after the first space, including a trailing newline, is passed on as the
         // parameter string.
@@ -179,8 +180,8 @@ public class Cmd
             {
                 index = files[i].LastIndexOf(Path.DirectorySeparatorChar);
                 FileInfo fi = new FileInfo(files[i]);
-                // A file that vanishes between listing and this check is skipped, which leaves its
-                // slot in the array null.
+                // A file that vanishes between listing and this check is skipped, and the array
+                // is cut to the entries filled after the loop.
                 if (fi.Exists) {
                     string name = files[i].Substring(index+1);
                     // Example entry: "a.txt < 1024 2020/01/01 10:00:00", i.e. name, size in bytes,
@@ -188,8 +189,8 @@ public class Cmd
                     retValue[pos++] = name+" < "+fi.Length+" "+fi.LastWriteTime;
                 }
             }
-            // The spoken count is the array length, which includes any null slots left for skipped
-            // files.
+            Array.Resize(ref retValue, pos);
+            // The spoken count is the number of entries listed.
             voice.call(retValue.Length+" files", true);
             if (retValue.Length > 0)
                 return retValue;
@@ -296,8 +297,7 @@ public class Cmd
             if (Voice.voiceType == 0)
                 voice.call(e.Message, false);
             MessageBox.Show(e.Message);
-            // A failed copy still returns true, so callers cannot tell it from success.
-            return true;
+            return false;
         }
         voice.call("リネームコピー完了", true);
         return true;
@@ -331,7 +331,7 @@ public class Cmd
             if (Voice.voiceType == 0)
                 voice.call(e.Message, false);
             MessageBox.Show(e.Message);
-            return true;
+            return false;
         }
         voice.call("１個のファイルをコピーしました", true);
         return true;
@@ -417,7 +417,7 @@ public class Cmd
         }
         // A directory is deleted recursively with all its contents after the single confirmation.
         if (dirSetting) { 
-            delDirectory(fname);
+            if (!delDirectory(fname)) return false;
         } else {
             if (!File.Exists(fname)) {
                 voice.call(fname+"が見つかりません", true);
@@ -561,9 +561,9 @@ public class Cmd
             fst.Close(); srStream.Close();
             swStream.Close(); fst2.Close();
         } catch (Exception e) {
-            // Errors are only written to the console; completion is still announced and true is
-            // returned.
-            Console.WriteLine(e.Message);
+            // An error is spoken and false is returned; completion is announced only on success.
+            voice.call(e.Message, true);
+            return false;
         }
         voice.call("ソート完了", true);
         return true;

@@ -24,6 +24,9 @@ class Config {
 	/// </summary>
 	public bool getIni( String startPath ) {
 		//		初期化
+		usrPathNum = 0;
+		usrCmdNum  = 0;
+		envPath = new String[30];
 		for( int i=0; i<30; i++ ) {
 			usrPath[i] = "";
 			envPath[i] = "";

@@ -76,8 +76,7 @@ public class Form_edt : Form {
 
 		tBox.Name = "";
 		tBox.Size = new Size( 200, 25 );
-		// This location lies below the 50-pixel client height.
-		tBox.Location = new Point( 15, 75 );
+		tBox.Location = new Point( 0, 12 );
 		tBox.Enter      += this.tBox_enter;
 		tBox.KeyDown    += this.tBox_KeyDown;
 		tBox.KeyPress   += this.tBox_KeyPress;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
 
 //	プロセス管理
 public class Proc {
@@ -34,7 +35,7 @@ public class Proc {
 			buf = str.Substring( result.IndexOf(cmds)+cmds.Length+1 );
 
 		}catch( Exception e ) {
-			Console.WriteLine(e.Message);
+			voice.call( e.Message , false );
 		}
 
 		return buf;
@@ -92,6 +93,9 @@ public class Proc {
 		p.StartInfo.RedirectStandardOutput = true;
 		p.StartInfo.RedirectStandardError  = true;
 		p.Start();
+		// Both streams are read while the program runs, so a full pipe cannot stall it.
+		Task<String> error  = p.StandardError.ReadToEndAsync();
+		Task<String> output = p.StandardOutput.ReadToEndAsync();
 
 		//		実行開始から12時間たっても終わらなければ失敗
 		if( ! p.WaitForExit( 12*60*60*1000 ) ) {
@@ -99,10 +103,9 @@ public class Proc {
 			throw new Exception( buf );
 		}
 
-		// Both streams are read only after the process exits.
-		result = p.StandardError.ReadToEnd();
+		result = error.Result;
 		if( result.Length == 0 ) {
-			result = p.StandardOutput.ReadToEnd();
+			result = output.Result;
 		}
 		return result;
 
@@ -137,7 +140,7 @@ public class Proc {
 	}
 
 	public bool checkExe() {
-		Process[] ps = Process.GetProcessesByName("comados.exe");
+		Process[] ps = Process.GetProcessesByName("comados");
 		foreach (Process p in ps) {
 			if (p.Responding) {
 				return true;

@@ -31,8 +31,8 @@ public class Reg {
 	//		指定したサブキーのValue名をすべて取得する
 	public String[] getValueNames(String name) {
 		RegistryKey dhks;
-		// OpenSubKey returns null if the key is missing, so checkReg should run first.
-		dhks = Registry.CurrentUser.OpenSubKey(sources,false);
+		// OpenSubKey returns null if the key is missing, so createSubKey should run first.
+		dhks = Registry.CurrentUser.OpenSubKey(sources + name,false);
 		String[] valueNames = dhks.GetValueNames();
 
 		return valueNames;

@@ -107,7 +107,12 @@ public class Voice {
 	//	PCTALK用のメソッド
 	//						
 	public bool pctk_getStatus() {
-		return PCTKStatus();
+		// Without PC-Talker's library PC-Talker is not running, and the Readers are looked for.
+		try {
+			return PCTKStatus();
+		} catch( DllNotFoundException ) {
+			return false;
+		}
 	}
 	public bool pctk_readStatus() {
 		return PCTKGetVStatus();

@@ -232,6 +232,18 @@ public class CommandTests : FormTest
         Write("makefile.txt", "notepad.exe a.txt");
         Run("make");
         Assert.Equal("made", Pager.Text);
+        Write("makefile.txt", "notepad.exe\r\n");
+        Run("mk");
+        Assert.Equal("", Pager.Text);
+        // More output than a pipe holds is read while the program runs.
+        string big = new string('x', 200000);
+        Write("big.txt", big);
+        Write("makefile.txt", "notepad.exe big.txt");
+        string made = null;
+        var make = new System.Threading.Thread(() => made = new Cmd().makeFile()) { IsBackground = true };
+        make.Start();
+        Assert.True(make.Join(60000));
+        Assert.Equal(big, made);
     }
 
     [Fact]

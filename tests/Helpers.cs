@@ -27,7 +27,6 @@ public class FormTest : IDisposable
         oldPass = reg.getValue("passWord");
         if (oldPass != null) reg.deleteValue("passWord");
         reg.setValue("lastPath", dir);
-        NewProcessConfig();
         Config.editor = "notepad.exe";
         Config.database = null;
         Config.filerLink = true;
@@ -85,18 +84,7 @@ public class FormTest : IDisposable
     protected string Read(string name) { return File.ReadAllText(Path.Combine(dir, name)); }
     protected bool Exists(string name) { return File.Exists(Path.Combine(dir, name)); }
     protected string Folder(string name) { return Directory.CreateDirectory(Path.Combine(dir, name)).FullName; }
-    // As in a new process, where getIni runs once: it counts on from where these stand, and
-    // fills 30 PATH slots.
-    static void NewProcessConfig()
-    {
-        Config.usrPathNum = Config.usrCmdNum = 0;
-        Config.envPath = new string[30];
-    }
-    protected static bool ReadIni(string folder)
-    {
-        NewProcessConfig();
-        return new Config().getIni(folder);
-    }
+    protected static bool ReadIni(string folder) { return new Config().getIni(folder); }
     // The program's folder holds comados.ini, as the build puts it beside comados.exe.
     protected static readonly string programDir = Path.GetDirectoryName(new Uri(typeof(Cmd).Assembly.CodeBase).LocalPath) + "/";
     // The small archives shipped in tests/data, copied into the test's folder.

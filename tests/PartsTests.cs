@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -23,6 +24,18 @@ public class PartsTests : FormTest
         Assert.Equal(0, type);
         Assert.Equal("", Spoken(() => { speak(); type = Voice.voiceType; }, "Notepad"));
         Assert.Equal(-1, type);
+        // Where PC-Talker's library is missing, the program starts and speaks through the Reader.
+        string libs = Folder("libs");
+        foreach (string lib in new[] { "libsoundp.so", "libuser32.so" })
+            File.Copy(Path.Combine(programDir, "../../../../stubs", lib), Path.Combine(libs, lib));
+        var start = new ProcessStartInfo("mono", programDir + "comados.exe") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir };
+        start.EnvironmentVariables["LD_LIBRARY_PATH"] = libs;
+        start.EnvironmentVariables["READER"] = "95Reader";
+        using (Process app = Process.Start(start)) {
+            string said = app.StandardOutput.ReadLine();
+            if (!app.HasExited) app.Kill();
+            Assert.StartsWith("reader say: ", said);
+        }
     }
 
     [Fact]
@@ -69,6 +82,7 @@ public class PartsTests : FormTest
         Assert.Contains("b.txtが見つかりません", Spoken(() => Assert.Null(cmd.sortView("b.txt"))));
         Assert.True(cmd.sortFile("a.txt", "out.txt"));
         Assert.Equal("apple\nfig\npear\n", Read("out.txt").Replace("\r", ""));
+        Assert.False(cmd.sortFile("a.txt", "no/out.txt"));
         Write("out.txt", "keep");
         Answer(DialogResult.No);
         Assert.False(cmd.sortFile("a.txt", "out.txt"));

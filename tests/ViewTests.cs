@@ -64,6 +64,9 @@ public class ViewTests : FormTest
         Write("b.txt", "b");
         Folder("sub");
         Run("dir");
+        // With no row selected, the keys that act on one do nothing.
+        Assert.Equal(-1, Filer.SelectedIndex);
+        foreach (Keys key in new[] { Keys.Enter, Keys.Delete, Keys.F2 }) Key("lb1", key);
         string item = Listed.Single(n => n.StartsWith("a.txt"));
         Filer.SelectedItem = item;
         Key("lb1", Keys.Shift | Keys.T);
@@ -122,6 +125,10 @@ public class ViewTests : FormTest
         Key("tb1", Keys.Shift | Keys.Down);
         Assert.True((bool)Field("lb2_in"));
         Assert.Equal(new[] { "a", "b" }, Tree.Items.Cast<string>().OrderBy(n => n));
+        Assert.Equal(-1, Tree.SelectedIndex);
+        Key("lb2", Keys.Enter);
+        Key("lb2", Keys.Right);
+        Assert.Equal(dir, Cwd);
         Tree.SelectedItem = "a";
         Key("lb2", Keys.Right);
         Assert.Equal(Path.Combine(dir, "a"), Cwd);

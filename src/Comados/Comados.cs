@@ -411,8 +411,8 @@ dirパスを入替える
 
                         text = proc.dospro( s );
                         // Output is shown in the pager only when the shell returned text. An empty
-                        // result leaves the pager as it was.
-                        if( text.Length > 0 ) openTb2 ( text ) ;
+                        // or failed result leaves the pager as it was.
+                        if( text != null && text.Length > 0 ) openTb2 ( text ) ;
 
 
                         return true ;
@@ -506,15 +506,15 @@ dirパスを入替える
                                 voice.call((Directory.GetCurrentDirectory() + ">"), false);
                         //メークディレクトリ
                 }else if ( f0.Equals("md") ) {
-                                // The success message is spoken even after an IOException was
-                                // caught and spoken, so the user hears both.
+                                // The success message is spoken only when the folder was made;
+                                // an IOException is spoken instead.
                                 if ( w1.Length == 2 )  {
                                         try {
                                                 Directory.CreateDirectory ( f1 );
+                                                voice.call(f1 + "フォルダを作成しました", true);
                                         }catch ( System.IO.IOException e) {
                                                 voice.call(e.Message, true);
                                         }
-                                        voice.call(f1 + "フォルダを作成しました", true);
                                 }else {
                                         voice.call("フォルダ名を指定してください", true);
                                 }
@@ -685,6 +685,8 @@ dirパスを入替える
                 string fname =null;
                         int i;
                         listLine = lb1.SelectedIndex;
+                        // With no row selected, only the keys that need no entry are taken.
+                        if ( listLine == -1 && e.KeyCode != Keys.Escape && e.KeyCode != Keys.Back ) return;
                         switch ( e.KeyCode ) {
                         //　改行で選択行の実行または表示
                         case Keys.Enter:
@@ -877,7 +879,7 @@ dirパスを入替える
                 /// <summary>
                 /// List entries may carry a suffix starting with '&lt;', and only the part before
                 /// it, trimmed, is the file name. The ToLower result is discarded, so the original case is
-                /// returned. A null selection throws here.
+                /// returned. lb1_KeyDown calls it only while a row is selected.
                 /// </summary>
                 private string getFname () {
                 string fName = (String)lb1.SelectedItem;
@@ -1014,6 +1016,7 @@ dirパスを入替える
                 case Keys.Enter:
                         // Enter makes the chosen folder current and leaves the tree. The earlier
                         // folder in treeBack is dropped.
+                        if ( lb2.SelectedItem == null ) break;
                         Directory.SetCurrentDirectory ( Directory.GetCurrentDirectory()  + @"\" + lb2.SelectedItem.ToString() );
                         lb2_in = false;
                         if ( Config.filerLink == true)  lb1Remake() ;
@@ -1047,6 +1050,7 @@ dirパスを入替える
                         }
                         break;
                 case Keys.Right:
+                        if ( lb2.SelectedItem == null ) break;
                         string oldDir = Directory.GetCurrentDirectory();
                         // Right steps into the selected folder. If it has no subfolders, the
                         // earlier folder is made current again, so the view stays on a level that
