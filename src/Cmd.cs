@@ -229,6 +229,11 @@ public class Cmd
     //
     public string[] wordSearch(string word, string fname)
     {
+        string folder = Path.GetDirectoryName(Path.Combine(Directory.GetCurrentDirectory(), fname));
+        if (!Directory.Exists(folder)) {
+            voice.call(folder+"ディレクトリが存在しません", true);
+            return null;
+        }
         string[] list = Directory.GetFiles(
             Directory.GetCurrentDirectory(), fname);
         if (list.Length < 1) {
@@ -365,6 +370,10 @@ public class Cmd
             dir = Directory.GetCurrentDirectory();
             pattern = s1;
         }
+        if (!Directory.Exists(dir)) {
+            voice.call(dir+"ディレクトリが存在しません", true);
+            return false;
+        }
         string[] flist = Directory.GetFiles(dir, pattern);
         // pre up-check
         bool switch1 = false;
@@ -451,6 +460,10 @@ public class Cmd
         } else {
             dir = Directory.GetCurrentDirectory();
             pattern = s1;
+        }
+        if (!Directory.Exists(dir)) {
+            voice.call(dir+"ディレクトリが存在しません", true);
+            return false;
         }
         string[] flist = Directory.GetFiles(dir, pattern);
         // The file list is taken before asking, so files added while the dialog is open are not

@@ -108,6 +108,7 @@ public class CommandTests : FormTest
         Folder("other");
         Run("cp sub/*.txt other");
         Assert.Equal(new[] { "a.txt", "b.txt" }, Directory.GetFiles(Path.Combine(dir, "other")).Select(Path.GetFileName).OrderBy(n => n));
+        Assert.Contains("ディレクトリが存在しません", Spoken(() => Run("cp nosuch/*.txt other")));
     }
 
     [Fact]
@@ -141,6 +142,7 @@ public class CommandTests : FormTest
         Answer(DialogResult.Yes);
         Assert.Contains("2個のファイルヲ削除しました", Spoken(() => Run("del *.log")));
         Assert.Empty(Directory.GetFileSystemEntries(dir));
+        Assert.Contains("ディレクトリが存在しません", Spoken(() => Run("del nosuch/*.log")));
         Assert.Contains("パラメータが足りません", Spoken(() => Run("del")));
     }
 
@@ -187,6 +189,7 @@ public class CommandTests : FormTest
         Assert.Contains("検索文字を指定してください", Spoken(() => Run("search")));
         Assert.Contains("zzzを含むファイルが見つかりませんでした", Spoken(() => Run("search zzz")));
         Assert.Contains("ファイルが見つかりません", Spoken(() => Run("search word *.none")));
+        Assert.Contains("ディレクトリが存在しません", Spoken(() => Run("search word nosuch/*.txt")));
     }
 
     [Fact]
