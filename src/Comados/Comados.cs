@@ -507,12 +507,12 @@ dirパスを入替える
                         //メークディレクトリ
                 }else if ( f0.Equals("md") ) {
                                 // The success message is spoken only when the folder was made;
-                                // an IOException is spoken instead.
+                                // the error is spoken instead.
                                 if ( w1.Length == 2 )  {
                                         try {
                                                 Directory.CreateDirectory ( f1 );
                                                 voice.call(f1 + "フォルダを作成しました", true);
-                                        }catch ( System.IO.IOException e) {
+                                        }catch ( Exception e) {
                                                 voice.call(e.Message, true);
                                         }
                                 }else {
