@@ -229,11 +229,8 @@ public class Cmd
     //
     public string[] wordSearch(string word, string fname)
     {
-        string folder = Path.GetDirectoryName(Path.Combine(Directory.GetCurrentDirectory(), fname));
-        if (!Directory.Exists(folder)) {
-            voice.call(folder+"ディレクトリが存在しません", true);
+        if (!folderCheck(Path.GetDirectoryName(Path.Combine(Directory.GetCurrentDirectory(), fname))))
             return null;
-        }
         string[] list = Directory.GetFiles(
             Directory.GetCurrentDirectory(), fname);
         if (list.Length < 1) {
@@ -346,8 +343,14 @@ public class Cmd
         if (!File.Exists(s1)) {
             voice.call(s1+"ファイルが見つかりません", true);
             return false;
-        } else if (!Directory.Exists(s2)) {
-            voice.call(s2+"ディレクトリが存在しません", true);
+        }
+        return folderCheck(s2);
+    }
+    // Says so when the folder does not exist.
+    private bool folderCheck(string dir)
+    {
+        if (!Directory.Exists(dir)) {
+            voice.call(dir+"ディレクトリが存在しません", true);
             return false;
         }
         return true;
@@ -370,10 +373,7 @@ public class Cmd
             dir = Directory.GetCurrentDirectory();
             pattern = s1;
         }
-        if (!Directory.Exists(dir)) {
-            voice.call(dir+"ディレクトリが存在しません", true);
-            return false;
-        }
+        if (!folderCheck(dir)) return false;
         string[] flist = Directory.GetFiles(dir, pattern);
         // pre up-check
         bool switch1 = false;
@@ -461,10 +461,7 @@ public class Cmd
             dir = Directory.GetCurrentDirectory();
             pattern = s1;
         }
-        if (!Directory.Exists(dir)) {
-            voice.call(dir+"ディレクトリが存在しません", true);
-            return false;
-        }
+        if (!folderCheck(dir)) return false;
         string[] flist = Directory.GetFiles(dir, pattern);
         // The file list is taken before asking, so files added while the dialog is open are not
         // deleted.
