@@ -134,7 +134,7 @@ public class Voice {
 	}
 	//	文字１byte   を読む
 	public bool pctk_speakCh( String msg ) {
-		PCTKCGuide( msg , 0 );
+		PCTKCGuide( msg , PKDG_SYSTEM );
 		return true;
 	}
 	//
