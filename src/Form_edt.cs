@@ -23,11 +23,10 @@ public class Form_edt : Form {
 	private void tBox_KeyDown( object sender, KeyEventArgs e ) {
 		// This local hides the pos1 field; the caret position is read before the key moves it.
 		int pos1 = this.tBox.SelectionStart;
-		int pos2 = this.tBox.SelectionLength;
 
 		//		Enterが押されたとき
 		if(e.KeyCode == Keys.Enter) {
-			tboxStr = this.tBox.Text.ToString();
+			tboxStr = this.tBox.Text;
 			Close();
 		}
 		//		ESCを押されたとき

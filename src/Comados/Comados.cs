@@ -256,7 +256,6 @@ namespace Comados
                         // and Right branches step a local copy by hand so they can speak the
                         // character the caret is about to land on.
                         int start = tb1.SelectionStart;
-                        int length = tb1.SelectionLength;
 
                         switch ( e.KeyCode ) {
                         case Keys.Enter:
@@ -276,10 +275,10 @@ namespace Comados
                                         // cmdCheck. Insert toggles it.
                                         if ( cmdSwitch == false ) {
                                                 //仮想ＤＯＳ
-                                                dosCmd ( tb1.Text.ToString() );
+                                                dosCmd ( tb1.Text );
                                         }else {
                                                 //コマンドチェック
-                                                cmdCheck ( tb1.Text.ToString() );
+                                                cmdCheck ( tb1.Text );
                                         }
                                 }
                                 // The line is cleared after every Enter, whether the command
@@ -391,7 +390,6 @@ dirパスを入替える
     注意：実行ファイル名に拡張子をつけること！
 ---*/
                 private bool dosCmd ( string s) {
-                        string[] a;
                         int i;
                         string text;
 
@@ -399,10 +397,9 @@ dirパスを入替える
                         // anything is run. The check is a prefix match, so any line starting with
                         // "cd", such as "cdrom", is also refused.
                         string[] warn_cmds = {"copy","ftp","cd"};
-                        a = warn_cmds;
 
-                        for ( i=0; i<a.Length; i++) {
-                                if ( s.StartsWith( a[i] ) ) {
+                        for ( i=0; i<warn_cmds.Length; i++) {
+                                if ( s.StartsWith( warn_cmds[i] ) ) {
                                         voice.call( "このコマンドは使えません" , true);
                                         return (false);
                                 }
@@ -878,16 +875,14 @@ dirパスを入替える
                 }
                 /// <summary>
                 /// List entries may carry a suffix starting with '&lt;', and only the part before
-                /// it, trimmed, is the file name. The ToLower result is discarded, so the original case is
-                /// returned. lb1_KeyDown calls it only while a row is selected.
+                /// it, trimmed, is the file name, in its original case. lb1_KeyDown calls it only while
+                /// a row is selected.
                 /// </summary>
                 private string getFname () {
                 string fName = (String)lb1.SelectedItem;
                         if( fName.IndexOf ( '<' ) != -1 ) {
-                                string foo = fName.Substring( 0, fName.IndexOf ( '<' ) ).Trim();
-                                fName = foo;
+                                fName = fName.Substring( 0, fName.IndexOf ( '<' ) ).Trim();
                         }
-                       fName.ToLower();
                         return fName;
                 }
         private void openTb2 ( string editData ) {
@@ -915,7 +910,6 @@ dirパスを入替える
 
         private void tb2_KeyDown(object sender, KeyEventArgs e ) {
                 int start = tb2.SelectionStart;
-                int length = tb2.SelectionLength;
 
                 switch ( e.KeyCode ) {
                 case Keys.Escape:
@@ -971,10 +965,9 @@ dirパスを入替える
 ラベル２
 ---*/
         private bool lb2Remake() {
-                string[] dirs = null;
                 // Only the names of subfolders are listed. When there are none, the old items stay
                 // in the list and false tells the caller to move elsewhere.
-                dirs = Directory.GetDirectories ( Directory.GetCurrentDirectory() , @"*.*");
+                string[] dirs = Directory.GetDirectories ( Directory.GetCurrentDirectory() , @"*.*");
                 if( dirs.Length > 0) {
                         lb2.Items.Clear();
                         for (int i=0;  i < dirs.Length ; i++) dirs[i] = Path.GetFileName(dirs[i]);
