@@ -77,8 +77,8 @@ public class Cmd
             // Lines no longer than the trimmed key are skipped, so a line equal to the key never
             // matches and an empty key matches every non-empty line.
             if (line.Length > key.Length) {
-                // True means prefix match ("dbs" style lookup); false means the key may appear
-                // anywhere in the line.
+                // True means prefix match ("db" style lookup); false means the key may appear
+                // anywhere in the line ("dbs").
                 if (searchSwitch) {
                     if (line.StartsWith(key)) {
                         sb.Append(line+"\r\n");
@@ -135,16 +135,14 @@ public class Cmd
                 if (!dirs[pos].Equals("..")) {
                     // Directory entries carry a "<dir" suffix so callers can tell them from files
                     // in one list.
-                    string dirs2 = Path.GetFileName(dirs[pos])+"<dir";
-                    retValue[pos] = dirs2;
+                    retValue[pos] = Path.GetFileName(dirs[pos])+"<dir";
                 }
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string files2 = Path.GetFileName(files[i]);
                 // Files are placed after the directories, continuing from the index where the
                 // directory loop stopped.
-                retValue[pos++] = files2;
+                retValue[pos++] = Path.GetFileName(files[i]);
             }
             // An empty result is announced by voice and returned as null, not as an empty array.
             if (retValue.Length == 0)
@@ -375,14 +373,14 @@ public class Cmd
         }
         if (!folderCheck(dir)) return false;
         string[] flist = Directory.GetFiles(dir, pattern);
-        // pre up-check
-        bool switch1 = false;
+        // check for files that would be overwritten
+        bool sameName = false;
         for (int i = 0; i < flist.Length; i++) {
             string fname = Path.GetFileName(flist[i]);
-            if (File.Exists(s2+fname)) { switch1 = true; break; }
+            if (File.Exists(s2+fname)) { sameName = true; break; }
         }
         bool overWriteSwitch = false;
-        if (switch1)
+        if (sameName)
         {
           if (DialogResult.Yes ==
              MessageBox.Show("上書きしますか？", "同じ名前のファイルの処理",
@@ -413,13 +411,13 @@ public class Cmd
     {
         bool dirSetting = false; // dir setting on
         if (Directory.Exists(fname)) dirSetting = true;
-        string yes;
+        string title;
         if (dirSetting)
-            yes = "フォルダ削除";
+            title = "フォルダ削除";
         else
-            yes = "ファイル削除"; 
+            title = "ファイル削除"; 
         if (DialogResult.No ==
-          MessageBox.Show("よろしいですか？", yes,
+          MessageBox.Show("よろしいですか？", title,
                 MessageBoxButtons.YesNo, MessageBoxIcon.Warning)) {
             voice.call("中止", true);
             return false;
@@ -613,7 +611,7 @@ public class Cmd
         StringBuilder sb = new StringBuilder(10 * 1024);
         // The return code is not checked, so on failure whatever the library wrote into the buffer
         // is returned.
-        int ret = UnZip(0, pr, sb, 10 * 1024);
+        UnZip(0, pr, sb, 10 * 1024);
         return sb.ToString();
     }
 
@@ -623,7 +621,7 @@ public class Cmd
     public string openCab(string pr)
     {
         StringBuilder sb = new StringBuilder(10 * 1024);
-        int ret = Cab(0, pr, sb, 10 * 1024);
+        Cab(0, pr, sb, 10 * 1024);
         return sb.ToString();
     }
 
