@@ -43,13 +43,7 @@ class Config {
 		envPath = strs.Split(Path.PathSeparator);
 		// Each entry is given a trailing backslash so exeCheck can append a file name directly.
 		for( int i=0; i<envPath.Length; i++ ) {
-			String str = null;
-			if( envPath[i].EndsWith( "\\") ) {
-				str = envPath[i];
-			} else {
-				str = envPath[i] + "\\";
-			}
-			envPath[i] = str;
+			if( !envPath[i].EndsWith( "\\") ) envPath[i] += "\\";
 		}
 
 		//		INIファイルの存在を調べる
@@ -65,8 +59,7 @@ class Config {
 			// The value is everything after the first '='. A line without '=' gives 0 here, so the
 			// whole line becomes the value.
 			int pos = buf.IndexOf('=') + 1;
-			String val = null;
-			val = buf.Substring( pos );
+			String val = buf.Substring( pos );
 
 			// Keys are matched by prefix, so any line that starts with a key name counts as that
 			// key.

@@ -54,10 +54,8 @@ public class Proc {
 	/// Reading runs alongside writing so a full output pipe cannot stall the writer.
 	/// </summary>
 	public void StartThread() {
-		ThreadStart th1 = new ThreadStart(this.ReadThread);
-		ThreadStart th2 = new ThreadStart(this.WriteThread);
-		Thread READ  = new Thread(th1);
-		Thread WRITE = new Thread(th2);
+		Thread READ  = new Thread(this.ReadThread);
+		Thread WRITE = new Thread(this.WriteThread);
 		READ.Name   = "ReadThread";
 		WRITE.Name  = "WriteThread";
 		READ.Start();
@@ -75,7 +73,6 @@ public class Proc {
 	public String openExec( String name ,String param ) {
 		//		実行ファイルのパスを返す
 		String result = null;
-		String buf = null;
 
 		String str = exeCheck( name );
 
@@ -99,8 +96,7 @@ public class Proc {
 
 		//		実行開始から12時間たっても終わらなければ失敗
 		if( ! p.WaitForExit( 12*60*60*1000 ) ) {
-			buf = name + ":実行失敗";
-			throw new Exception( buf );
+			throw new Exception( name + ":実行失敗" );
 		}
 
 		result = error.Result;
