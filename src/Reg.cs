@@ -7,11 +7,10 @@ public class Reg {
 
 	//		指定したサブキーがあるかどうかチェックし、無ければ作成する
 	public void checkReg() {
-		RegistryKey dhks ;
-		// Makes sure the parent key exists. The key object returned here is not used.
-		dhks = Registry.CurrentUser.CreateSubKey( "Software\\welretor\\");
+		// Makes sure the parent key exists.
+		Registry.CurrentUser.CreateSubKey( "Software\\welretor\\");
 		// sources must already be set, because it names the subkey under HKCU.
-		dhks = Registry.CurrentUser.CreateSubKey( sources );
+		Registry.CurrentUser.CreateSubKey( sources );
 	}
 
 	//		サブキーを削除する
@@ -21,40 +20,34 @@ public class Reg {
 
 	//		サブキー作成
 	public void createSubKey( String name ) {
-		RegistryKey dhks ;
 		// name is appended to sources with no separator, so sources needs its own trailing
 		// backslash.
-		dhks = Registry.CurrentUser.CreateSubKey( sources + name );
+		Registry.CurrentUser.CreateSubKey( sources + name );
 	}
 
 
 	//		指定したサブキーのValue名をすべて取得する
 	public String[] getValueNames(String name) {
-		RegistryKey dhks;
 		// OpenSubKey returns null if the key is missing, so createSubKey should run first.
-		dhks = Registry.CurrentUser.OpenSubKey(sources + name,false);
-		String[] valueNames = dhks.GetValueNames();
-
-		return valueNames;
+		RegistryKey key = Registry.CurrentUser.OpenSubKey(sources + name,false);
+		return key.GetValueNames();
 	}
 
 	//		指定したサブキー中のValueのデータを書き込む
 	public void setValue( String name, String data ) {
-		RegistryKey dhks;
-		dhks = Registry.CurrentUser.OpenSubKey(sources,true);
-		dhks.SetValue( name, data );
+		RegistryKey key = Registry.CurrentUser.OpenSubKey(sources,true);
+		key.SetValue( name, data );
 	}
 
 	//		指定したサブキー中のValueのデータを読み込む
 	public String getValue( String name ) {
-		RegistryKey dhks;
-		dhks = Registry.CurrentUser.OpenSubKey(sources,true);
+		RegistryKey key = Registry.CurrentUser.OpenSubKey(sources,true);
 
-		String[] valueNames = dhks.GetValueNames();
+		String[] valueNames = key.GetValueNames();
 		foreach (String valueName in valueNames) {
 			if( valueName.Equals(name)) {
 				// Returns the stored value as text, or null when no value has that name.
-				return dhks.GetValue(name).ToString();
+				return key.GetValue(name).ToString();
 			}
 		}
 		return null;
@@ -62,18 +55,14 @@ public class Reg {
 
 	//		指定したサブキー中の指定したValueのデータを削除する
 	public void deleteValue( String name ) {
-		RegistryKey dhks;
-		dhks = Registry.CurrentUser.OpenSubKey(sources,true);
-		if( name != null ) dhks.DeleteValue(name);
+		RegistryKey key = Registry.CurrentUser.OpenSubKey(sources,true);
+		if( name != null ) key.DeleteValue(name);
 	}
 
 	//		指定したサブキー中にあるValue名をすべて返す
 	public String[] getValueNames() {
-		RegistryKey dhks;
-		dhks = Registry.CurrentUser.OpenSubKey(sources);
-
-		String[] valueNames = dhks.GetValueNames();
-		return valueNames;
+		RegistryKey key = Registry.CurrentUser.OpenSubKey(sources);
+		return key.GetValueNames();
 	}
 
 	//		パスワード指定サブキーのセットと確認
