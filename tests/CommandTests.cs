@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
-// Job 4: the commands of cmdCheck, and job 5: DOS-prompt mode.
+// The commands of cmdCheck, and DOS-prompt mode.
 public class CommandTests : FormTest
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
-// Jobs 1-3: the start, Escape and the command line's keys.
+// The start, Escape and the command line's keys.
 public class StartAndLineTests : FormTest
 {
     [Fact]

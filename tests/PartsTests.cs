@@ -8,8 +8,8 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
-// Jobs 10 and 11: speech, settings and registry values; and the licensed-only jobs, called
-// directly behind the licence check.
+// Speech, settings and registry values; and the licensed-only commands, called directly behind
+// the licence check.
 public class PartsTests : FormTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
-// Jobs 6-9: the filer's, the tree's and the pager's keys, and the input dialog.
+// The filer's, the tree's and the pager's keys, and the input dialog.
 public class ViewTests : FormTest
 {
     // Answers the input dialog as a user would: types the text and presses Enter.
