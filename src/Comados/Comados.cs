@@ -614,10 +614,10 @@ dirパスを入替える
                         // that maps a name to itself recurses without end.
                         for ( int n=0;  n< Config.usrCmd.Length; n++ ) {
                                 string line = Config.usrCmd[n];
-                                string cmd = null;
+                                string name = null;
                                 i = line.IndexOf(',');
-                                if (i != -1)  cmd = line.Substring ( 0, line.IndexOf(',') );
-                                if ( s.Equals(cmd) ) {
+                                if (i != -1)  name = line.Substring ( 0, line.IndexOf(',') );
+                                if ( s.Equals(name) ) {
                                         com = line.Substring(i+1);
                                         break;
                                 }
